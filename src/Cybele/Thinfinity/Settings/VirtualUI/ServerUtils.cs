@@ -1,0 +1,43 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Drawing;
+using Microsoft.Win32;
+
+namespace Cybele.Thinfinity.Settings.VirtualUI
+{
+    public class ServerUtils
+    {
+        public static void RunAsAdmin(string fileName, string parameters)
+        {
+            ProcessStartInfo proc = new ProcessStartInfo();
+            proc.UseShellExecute = true;
+            proc.WorkingDirectory = Path.GetDirectoryName(fileName);
+            proc.FileName = fileName;
+            if (parameters != null && parameters.Length > 0)
+            {
+                proc.Arguments = parameters;
+            }
+
+            proc.Verb = "runas";
+
+            Process.Start(proc);
+        }
+        public static Image Base64ToIcon(string data)
+        {
+            MemoryStream ms = new MemoryStream(Convert.FromBase64String(data));
+            Image result = Image.FromStream(ms);
+            ms.Close();
+            return result;
+        }
+
+        public static string IconToBase64(Image png)
+        {
+            MemoryStream ms = new MemoryStream();
+            png.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            string result = Convert.ToBase64String(ms.ToArray());
+            ms.Close();
+            return result;
+        }
+    }
+}
