@@ -76,7 +76,7 @@ namespace Cybele.Thinfinity.Settings.VirtualUI
     public class Server : VirtualUISLibrary, IServer, IDisposable
     {
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        private delegate Int32 funcGetInstance(ref IServer vui);
+        private delegate Int32 funcGetInstance([In, Out] ref IServer vui);
 
         funcGetInstance GetInstance;
 

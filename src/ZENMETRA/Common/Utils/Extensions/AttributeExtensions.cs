@@ -53,5 +53,14 @@ namespace ZENMETRA.Common.Utils.Extensions
 
 			return obj;
 		}
+
+		/// <summary>
+		/// The attribute on the enum member's field; null for a value that is no named member.
+		/// </summary>
+		public static T GetCustomAttribute<T>(this Enum enumValue, bool inherit) where T : Attribute
+		{
+			var field = enumValue.GetType().GetField(enumValue.ToString());
+			return field.Assigned() ? field.GetCustomAttributes(typeof(T), inherit).FirstOrDefault() as T : null;
+		}
 	}
 }

@@ -2,8 +2,6 @@
 
 using System.Globalization;
 using System.Threading;
-using ZENMETRA.Common.Comperers;
-using ZENMETRA.Common.Parsing.Util;
 
 #endregion
 

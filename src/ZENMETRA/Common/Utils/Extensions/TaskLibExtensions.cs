@@ -199,7 +199,7 @@ namespace ZENMETRA.Common.Utils.Extensions
         /// <param name="successfullExecution"> Callback when a task cancellation has succeeded </param>
         /// <param name="UnknownExceptionOccured"> Callback if the task was not cancelled with success </param>
         /// <param name="timeoutInSecs"> Wait for a specific amount of time until the operation is done </param>
-        public static void HandleTaskCancellation(Task[] tasks, CancellationTokenSource tokenSource, CancellationToken token, SuccessfullExecutionHandler successfullExecution, ExceptionHandler UnknownExceptionOccured, int? timeoutInSecs = null)
+        public static void HandleTaskCancellation(this Task[] tasks, CancellationTokenSource tokenSource, CancellationToken token, SuccessfullExecutionHandler successfullExecution, ExceptionHandler UnknownExceptionOccured, int? timeoutInSecs = null)
         {
             if (tasks.IsNullOrEmpty())
             {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using ZENMETRA.Common.Utils.Serialization.Legacy.NToolkit;
+using static ZENMETRA.Common.Utils.Serialization.Legacy.NToolkit;
 
 namespace ZENMETRA.Common.Utils.Serialization
 {

@@ -6,8 +6,6 @@ using ZENMETRA.Common.Utils.Extensions;
 using ZENMETRA.Common.Utils.Settings;
 using System.IO;
 using System.ComponentModel;
-using ZENMETRA.Common.Utils.Helpers;
-using ZENMETRA.Common.Types.Enums.Logging;
 using ZENMETRA.Common.Types.Trace;
 using ZENMETRA.Common.Types.Patterns;
 

@@ -1,0 +1,7 @@
+namespace ZENMETRA.Common.Localization
+{
+	internal interface IEnumDisplayName
+	{
+		string GetDisplayName();
+	}
+}

@@ -1,0 +1,11 @@
+namespace ZENMETRA.Common.Types.Mail
+{
+    internal enum MailClientType
+    {
+        Exchange
+    }
+
+    internal enum ExchangeServerVersion
+    {
+    }
+}

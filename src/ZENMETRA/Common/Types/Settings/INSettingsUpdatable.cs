@@ -1,0 +1,8 @@
+namespace ZENMETRA.Common.Types.Settings
+{
+    internal interface INSettingsUpdatable
+    {
+        void UpdateSettings(INSettingsUpdatable newSettings);
+        string GetValidationCode();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZENMETRA.Common.Types.Settings
+{
+    internal enum NSettingType
+    {
+        Default,
+        Password,
+        Mail,
+        ConnectionString
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENMETRA.Common.Types.Settings.ServiceRegistry
+{
+    internal enum ServiceRegistryTypes
+    {
+        EurekaServer
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
+{
+    internal interface INTraceConditionProvider
+    {
+        NTraceConditionResult ConditionEvaluation();
+    }
+}
