@@ -15,6 +15,16 @@ namespace Teltevex.Web.Client.Registration.Tests
         public string Folder { get; }
         public string ConfigPath => Path.Combine(Folder, ExeName + ".config");
         public string Output { get; private set; }
+        public string Log => File.ReadAllText(Path.Combine(Folder, "log.txt"));
+
+        /// <summary>
+        /// What the settings library stand-in saved beside the program.
+        /// </summary>
+        public string ServerSettings
+        {
+            get => File.ReadAllText(Path.Combine(Folder, "VirtualUI.Settings.txt"));
+            set => File.WriteAllText(Path.Combine(Folder, "VirtualUI.Settings.txt"), value);
+        }
 
         public ProgramRun()
         {
@@ -40,6 +50,27 @@ namespace Teltevex.Web.Client.Registration.Tests
             doc.Save(ConfigPath);
         }
 
+        /// <summary>
+        /// The settings that registering needs.
+        /// </summary>
+        public void SetProfile(string virtualPath, string name)
+        {
+            Set("VIRTUAL_PATH", virtualPath);
+            Set("NAME", name);
+            Set("FILE_NAME", "/opt/app/app.exe");
+            Set("USER_NAME", Helpers.EncryptionHelper.EncryptClear("alice"));
+        }
+
+        public void AddWingsProfile(params XAttribute[] attributes)
+        {
+            var doc = XDocument.Load(ConfigPath);
+            doc.Root.Element("WingsProfiles").Add(new XElement("Profile", attributes));
+            doc.Save(ConfigPath);
+        }
+
+        /// <summary>
+        /// The program's exit code as it returned it (Mono passes on only its low byte).
+        /// </summary>
         public int Run(params string[] args)
         {
             var mono = Type.GetType("Mono.Runtime") != null;
@@ -56,7 +87,7 @@ namespace Teltevex.Web.Client.Registration.Tests
             {
                 Output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                return process.ExitCode;
+                return (sbyte)process.ExitCode;
             }
         }
 
