@@ -26,8 +26,10 @@ namespace Teltevex.Web.Client.Registration.Tests
             using (var run = new ProgramRun())
             {
                 run.ServerSettings = "License.Active=1\n";
+                File.WriteAllText(Path.Combine(run.Folder, "OEM.ini"), "[PATHS]\nKey32=\\SOFTWARE\\Vendor\\Web\n");
 
                 Assert.Equal(0, run.Run("deactivate"));
+                Assert.Contains("Registration Key : SOFTWARE\\Vendor\\Web", run.Log);
                 Assert.Contains("Deactivate İşlemi Bitti.", run.Log);
                 Assert.Equal(1, Count(run.ServerSettings, "License.Active=0"));
             }
