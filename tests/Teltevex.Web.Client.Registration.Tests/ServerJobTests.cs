@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Teltevex.Web.Client.Registration.Helpers;
@@ -15,7 +14,7 @@ namespace Teltevex.Web.Client.Registration.Tests
     /// </summary>
     public class ServerJobTests
     {
-        private static int Count(string text, string line)
+        internal static int Count(string text, string line)
         {
             return Regex.Matches(text, "^" + Regex.Escape(line) + "$", RegexOptions.Multiline).Count;
         }
@@ -89,7 +88,7 @@ namespace Teltevex.Web.Client.Registration.Tests
     {
         private static int Profiles(ProgramRun run)
         {
-            return run.ServerSettings.Split('\n').Count(line => line == "[Profile]");
+            return ServerJobTests.Count(run.ServerSettings, "[Profile]");
         }
 
         [Fact]
