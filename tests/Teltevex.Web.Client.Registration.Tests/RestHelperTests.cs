@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -75,6 +76,19 @@ namespace Teltevex.Web.Client.Registration.Tests
 
             Assert.True(result.HasError);
             Assert.Contains("Message", result.ErrorMessage);
+        }
+
+        [Fact]
+        public void Toolkit_helper_takes_the_success_codes_it_is_given()
+        {
+            var helper = ZENMETRA.Platform.Services.Client.Rest.RestHelper.Instance();
+            helper.Initialize(null, new List<HttpStatusCode> { HttpStatusCode.Accepted });
+            var url = Serve(202, "queued", out var served);
+            var result = helper.RestServiceCall<string>(url + "jobs", HttpMethod.Post, "{}").Result;
+            served.Wait();
+
+            Assert.False(result.HasError, result.ErrorMessage);
+            Assert.Equal("queued", result.Result);
         }
     }
 }

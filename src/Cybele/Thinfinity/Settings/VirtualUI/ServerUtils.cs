@@ -26,7 +26,12 @@ namespace Cybele.Thinfinity.Settings.VirtualUI
         public static Image Base64ToIcon(string data)
         {
             MemoryStream ms = new MemoryStream(Convert.FromBase64String(data));
-            Image result = Image.FromStream(ms);
+            // An image read from a stream needs that stream while it lives, so the copy is returned.
+            Image result;
+            using (Image source = Image.FromStream(ms))
+            {
+                result = new Bitmap(source);
+            }
             ms.Close();
             return result;
         }

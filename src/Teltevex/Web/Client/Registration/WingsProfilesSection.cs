@@ -50,6 +50,9 @@ namespace Teltevex.Web.Client.Registration
             List<WingsAppProfile> wingsAppProfiles = new List<WingsAppProfile>();
             foreach (System.Xml.XmlNode node in section.ChildNodes)
             {
+                // Comments and other non-element nodes are no profile.
+                if (node.NodeType != System.Xml.XmlNodeType.Element)
+                    continue;
                 bool isDefault = false;
                 int profileType = 0;
                 ConfigHelper.ParseBool(GetValue(node, "IsDefault"), ref isDefault);

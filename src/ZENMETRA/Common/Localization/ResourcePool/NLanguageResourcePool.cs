@@ -2,6 +2,7 @@ using ZENMETRA.Common.Localization.Attributes;
 using ZENMETRA.Common.Types.Patterns;
 using ZENMETRA.Common.Utils.Extensions;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
@@ -78,14 +79,14 @@ namespace ZENMETRA.Common.Localization.ResourcePool
         /// translation found for that name.
         /// </summary>
         private static Dictionary<string, Dictionary<LanguageTypeEnum, NLanguageResourcePoolLangItem>> _nativeResourceCache = new Dictionary<string, Dictionary<LanguageTypeEnum, NLanguageResourcePoolLangItem>>();
-        private static Dictionary<Assembly, List<LanguageTypeEnum>> _initializedAssemblyList = new Dictionary<Assembly, List<LanguageTypeEnum>>();
+        private static ConcurrentDictionary<Assembly, List<LanguageTypeEnum>> _initializedAssemblyList = new ConcurrentDictionary<Assembly, List<LanguageTypeEnum>>();
 
         /// <summary>
         /// _initializedAssemblyList'e atama yapılırken kullanılıyor
         /// </summary>
         private static readonly object _initializedAssemblyListLock = new object();
         /// <summary>
-        /// _nativeResourceCache'e atama yapılırken kullanılıyor.
+        /// _nativeResourceCache'e atama yapılırken ve okunurken kullanılıyor.
         /// </summary>
         private static readonly object _nativeResourceCacheLock = new object();
         #endregion caches
@@ -225,8 +226,8 @@ namespace ZENMETRA.Common.Localization.ResourcePool
                         sqlComm.Parameters.AddWithValue("@TRANSLATIONKEY", item.Key);
                         sqlComm.Parameters.AddWithValue("@LANGTYPE", (int)item.LangType);
                         sqlComm.Parameters.AddWithValue("@APPTYPE", item.AppType);
-                        sqlComm.Parameters.AddWithValue("@VERSION", item.Version);
-                        sqlComm.Parameters.AddWithValue("@TENANTID", item.TenantId);
+                        sqlComm.Parameters.AddWithValue("@VERSION", (object)item.Version ?? DBNull.Value);
+                        sqlComm.Parameters.AddWithValue("@TENANTID", (object)item.TenantId ?? DBNull.Value);
                         sqlComm.Parameters.AddWithValue("@TRANSLATION", item.Translation);
 
                         sqlComm.ExecuteNonQuery();
@@ -297,13 +298,16 @@ namespace ZENMETRA.Common.Localization.ResourcePool
                 // into the current bucket, this is true for all languages.
                 string appVerTenant = GetAppVerTenantKey();
                 Dictionary<LanguageTypeEnum, NLanguageResourcePoolLangItem> poolLangDic = null;
-                if (_nativeResourceCache.TryGetValue(appVerTenant, out poolLangDic))
+                lock (_nativeResourceCacheLock)
                 {
-                    if (poolLangDic.ContainsKey(langType))
+                    if (_nativeResourceCache.TryGetValue(appVerTenant, out poolLangDic))
                     {
-                        return true;
+                        if (poolLangDic.ContainsKey(langType))
+                        {
+                            return true;
+                        }
+                        return false;
                     }
-                    return false;
                 }
                 return false;
             }
@@ -330,7 +334,7 @@ namespace ZENMETRA.Common.Localization.ResourcePool
                         // The assembly is recorded only after its resources have loaded, so one
                         // whose loading throws stays unrecorded. A null list means it declares no
                         // resource enum types.
-                        _initializedAssemblyList.Add(currAsm, availableLanguages);
+                        _initializedAssemblyList.TryAdd(currAsm, availableLanguages);
                     }
                 }
             }
@@ -352,9 +356,12 @@ namespace ZENMETRA.Common.Localization.ResourcePool
             if (getAllAppsResources)
             {
                 List<NLanguageResourcePoolItem> totalResList = new List<NLanguageResourcePoolItem>();
-                foreach (var appVerTenant in _nativeResourceCache.Keys)
+                lock (_nativeResourceCacheLock)
                 {
-                    totalResList.AddRange(GetResourcesOfThatKey(key, langType, appVerTenant));
+                    foreach (var appVerTenant in _nativeResourceCache.Keys)
+                    {
+                        totalResList.AddRange(GetResourcesOfThatKey(key, langType, appVerTenant));
+                    }
                 }
 
                 return totalResList;
@@ -363,10 +370,14 @@ namespace ZENMETRA.Common.Localization.ResourcePool
             else
             {
                 string appVerTenant = GetAppVerTenantKey();
-                return GetResourcesOfThatKey(key, langType, appVerTenant);
+                lock (_nativeResourceCacheLock)
+                    return GetResourcesOfThatKey(key, langType, appVerTenant);
             }
         }
 
+        /// <summary>
+        /// Callers hold _nativeResourceCacheLock.
+        /// </summary>
         private static List<NLanguageResourcePoolItem> GetResourcesOfThatKey(string key, LanguageTypeEnum langType, string appKey)
         {
             Dictionary<LanguageTypeEnum, NLanguageResourcePoolLangItem> poolLangDic = null;
@@ -380,13 +391,13 @@ namespace ZENMETRA.Common.Localization.ResourcePool
                     {
                         // A tenant customization shadows every resx translation of the same key in
                         // this bucket. When at least one custom item exists, only custom items are
-                        // returned.
+                        // returned. A copy is returned, since loading may append to the list.
                         var customPoolResults = resultList.Where(t => t.IsCustomResource).ToList();
                         if (customPoolResults.Count > 0)
                         {
                             return customPoolResults;
                         }
-                        return resultList;
+                        return resultList.ToList();
                     }
                 }
             }
@@ -396,8 +407,8 @@ namespace ZENMETRA.Common.Localization.ResourcePool
 
         /// <summary>
         /// Example: app type "Crm", version 2.5 and no tenant give "Crm_2.5_0", and an unassigned
-        /// app type becomes "BaseApp". The version is formatted with the current culture, so a
-        /// comma-decimal culture yields "Crm_2,5_0", and a null version gives "Crm__0".
+        /// app type becomes "BaseApp". The version is formatted with the invariant culture, so
+        /// every thread gets the same key, and a null version gives "Crm__0".
         /// </summary>
         private static string GetAppVerTenantKey()
         {
@@ -407,7 +418,7 @@ namespace ZENMETRA.Common.Localization.ResourcePool
 
             string appVerTenant;
             appVerTenant = appType.Assigned() ? appType : "BaseApp";
-            appVerTenant += $"_{appVersion}";
+            appVerTenant += FormattableString.Invariant($"_{appVersion}");
             appVerTenant += $"_{(tenantId.Assigned() ? tenantId.ToString() : "0")}";
 
             return appVerTenant;
@@ -484,7 +495,7 @@ namespace ZENMETRA.Common.Localization.ResourcePool
             var nLangResources = assembly.GetCustomAttributes(typeof(NResourceEnumTypesAttribute), false);
 
             // Stays null when the assembly has no NResourceEnumTypesAttribute. With several enum
-            // types, it ends up holding the list computed for the last one.
+            // types, it holds every language that any of them has.
             availableLanguages = null;
 
             foreach (NResourceEnumTypesAttribute tLangRes in nLangResources)
@@ -492,7 +503,9 @@ namespace ZENMETRA.Common.Localization.ResourcePool
                 Type[] resourceTypes = tLangRes.ResourceTypes;
                 foreach (var enumType in resourceTypes)
                 {
-                    BindTypeResxDataToCache(appType, assembly, enumType, out availableLanguages);
+                    List<LanguageTypeEnum> enumLanguages;
+                    BindTypeResxDataToCache(appType, assembly, enumType, out enumLanguages);
+                    availableLanguages = availableLanguages.Assigned() ? availableLanguages.Union(enumLanguages).ToList() : enumLanguages;
                 }
             }
         }

@@ -50,13 +50,15 @@ namespace ZENMETRA.Common.Types.Basic
 
         public static bool operator ==(NString a, NString b)
         {
-            // Compares contents ordinally. A null operand throws NullReferenceException.
+            // Compares contents ordinally. A null wrapper equals only another null wrapper.
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return ReferenceEquals(a, b);
             return a.InternalStr == b.InternalStr;
         }
 
         public static bool operator !=(NString a, NString b)
         {
-            return a.InternalStr != b.InternalStr;
+            return !(a == b);
         }
 
         public override int GetHashCode()
@@ -66,14 +68,14 @@ namespace ZENMETRA.Common.Types.Basic
 
         public override bool Equals(object obj)
         {
-            // Returns true only for a string argument with the same text.
-            return fInternalStr.Equals(obj);
+            // Returns true for a string or a wrapper with the same text.
+            return fInternalStr.Equals(obj is NString ? ((NString)obj).InternalStr : obj);
         }
 
         public int CompareTo(object obj)
         {
-            // Accepts only a string or null. Any other argument throws ArgumentException.
-            return fInternalStr.CompareTo(obj);
+            // Accepts a string, a wrapper or null. Any other argument throws ArgumentException.
+            return fInternalStr.CompareTo(obj is NString ? ((NString)obj).InternalStr : obj);
         }
 
         public object Clone()

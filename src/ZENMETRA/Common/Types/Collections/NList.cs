@@ -132,7 +132,8 @@ namespace ZENMETRA.Common.Types.Collections
 
         public virtual bool Remove(T item)
         {
-            fList.Remove(item);
+            if (!fList.Remove(item))
+                return false;
             if (fs.Assigned())
                 fs(item, ModificationType.Removed);
             return true;

@@ -147,7 +147,8 @@ namespace ZENMETRA.Common.Types.Patterns
                 {
                     // ItemAction logs and swallows ordinary exceptions itself. The runtime
                     // re-raises a ThreadAbortException at the end of each catch, so it reaches
-                    // this catch, marks the item canceled and then ends this worker.
+                    // this catch and marks the item canceled. A cancel of the consumer token then
+                    // ends this worker; a cancel of the item's own token lets it go on.
                     consumeItem.ItemAction(consumeItem.Data, consumeItem.CancelToken);
                     consumeItem.CompletionSource.SetResult(null);
                 }
@@ -156,11 +157,13 @@ namespace ZENMETRA.Common.Types.Patterns
                     if (ex.ActualExceptionIs<ThreadAbortException>())
                     {
                         consumeItem.CompletionSource.SetCanceled();
-
+                        if (!CancelToken.IsCancellationRequested)
+                            Thread.ResetAbort();
                     }
                     else
                     {
                         NTrace.Instance().Error(ex);
+                        consumeItem.CompletionSource.TrySetException(ex);
                     }
                 }
             }

@@ -13,6 +13,10 @@ namespace ZENMETRA.Common.Types.Settings
     {
         private static ConcurrentDictionary<Type, NSettingsMetadata> _metadataCache;
         private static object _mutex;
+        /// <summary>
+        /// Types whose metadata is being loaded under _mutex.
+        /// </summary>
+        private static HashSet<Type> _loading = new HashSet<Type>();
 
         public System.Type SettingType { get; private set; }
         /// <summary>
@@ -50,13 +54,21 @@ namespace ZENMETRA.Common.Types.Settings
                 lock( _mutex )
                 {
                     _metadataCache.TryGetValue(settingType, out metadata);
-                    if( metadata == null )
+                    // LoadMetadata calls back into this method for nested settings types while
+                    // the lock is held. Monitor locks are reentrant, so the same thread does not
+                    // block itself. A type that is already loading, such as one with a property of
+                    // its own type, is skipped there and gives null.
+                    if( metadata == null && _loading.Add( settingType ) )
                     {
-                        // LoadMetadata calls back into this method for nested settings types while
-                        // the lock is held. Monitor locks are reentrant, so the same thread does
-                        // not block itself.
-                        metadata = LoadMetadata( settingType );
-                        _metadataCache.TryAdd(settingType, metadata);
+                        try
+                        {
+                            metadata = LoadMetadata( settingType );
+                            _metadataCache.TryAdd(settingType, metadata);
+                        }
+                        finally
+                        {
+                            _loading.Remove( settingType );
+                        }
                     }
                 }
             }

@@ -225,8 +225,10 @@ namespace ZENMETRA.Common.Utils.Extensions
         {
             HashSet<TKey> seenKeys = new HashSet<TKey>();
             // Lazy: the first element for each key is kept, in source order, and the selector runs
-            // once per element as the result is enumerated.
-            return source.Where(element => seenKeys.Add(keySelector(element)));
+            // once per element as the result is enumerated. Each enumeration starts a new set.
+            foreach (TSource element in source)
+                if (seenKeys.Add(keySelector(element)))
+                    yield return element;
         }
 
     }

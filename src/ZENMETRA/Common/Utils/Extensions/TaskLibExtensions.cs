@@ -141,13 +141,14 @@ namespace ZENMETRA.Common.Utils.Extensions
 					// exceptions are then thrown together.
 					tokenSource.Cancel(false);
 
+					// The wait takes no token: tokenSource is already cancelled and would end it at once.
 					if (timeoutInSecs.Assigned())
 					{
-						Task.WaitAll(tasks, TimeSpan.FromSeconds(timeoutInSecs.Value).TotalMilliseconds.ToInt(), tokenSource.Token);
+						Task.WaitAll(tasks, TimeSpan.FromSeconds(timeoutInSecs.Value).TotalMilliseconds.ToInt());
 					}
 					else
 					{
-						Task.WaitAll(tasks, tokenSource.Token);
+						Task.WaitAll(tasks);
 					}
 				}
 				else if (timeoutInSecs.Assigned())

@@ -28,9 +28,9 @@ namespace ZENMETRA.Common.Utils.Settings
 
             foreach (var item in settingVals)
             {
-                // Each value must be non-null. GetValue supplies an empty string or a zeroed
-                // struct where the property is null.
-                appConfig.Items.Add(new AppConfigItem { Key = item.Key, Value = item.Value.ToString() });
+                // GetValue supplies an empty string or a zeroed struct where the property is null.
+                // Other null values are written without a value and read back as null.
+                appConfig.Items.Add(new AppConfigItem { Key = item.Key, Value = item.Value.Assigned() ? item.Value.ToString() : null });
             }
 
             // _fileName must include a directory part. Path.GetDirectoryName returns an empty

@@ -115,7 +115,9 @@ namespace Teltevex.Web.Client.Registration.Helpers
         {
             if (!string.IsNullOrEmpty(value))
             {
-                bool.TryParse(value, out result);
+                bool parsed;
+                if (bool.TryParse(value, out parsed))
+                    result = parsed;
             }
         }
 
@@ -129,7 +131,9 @@ namespace Teltevex.Web.Client.Registration.Helpers
         {
             if (!string.IsNullOrEmpty(value))
             {
-                int.TryParse(value, out result);
+                int parsed;
+                if (int.TryParse(value, out parsed))
+                    result = parsed;
             }
         }
 

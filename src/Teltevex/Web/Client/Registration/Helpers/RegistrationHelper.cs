@@ -116,7 +116,8 @@ namespace Teltevex.Web.Client.Registration.Helpers
 
                 if (icon != null)
                 {
-                    Bitmap bitmap = icon.ToBitmap();
+                    using (icon)
+                    using (Bitmap bitmap = icon.ToBitmap())
                     using (var ms = new MemoryStream())
                     {
                         bitmap.Save(ms, ImageFormat.Png);
@@ -192,8 +193,10 @@ namespace Teltevex.Web.Client.Registration.Helpers
 
         public static string GetBase64ImageFromFile(string file)
         {
-
-            return ServerUtils.IconToBase64((Bitmap)Image.FromFile(file));
+            using (Image image = Image.FromFile(file))
+            {
+                return ServerUtils.IconToBase64((Bitmap)image);
+            }
         }
         public static void HideAppTab(ServerSection section)
         {

@@ -341,8 +341,8 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
             if (isConfigured && !forceReconfigure)
                 return;
 
-            if (NTrace.RootPath.NotAssigned())
-                NTrace.RootPath = AppDomain.CurrentDomain.BaseDirectory;
+            if (RootPath.NotAssigned())
+                RootPath = AppDomain.CurrentDomain.BaseDirectory;
 
             // Flush and Close run before Clear so buffered output reaches the old files and their
             // handles are released. Clear also removes the default listener that Trace starts
@@ -366,7 +366,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
 
         public void Fatal(Exception e, bool doIndent = false)
         {
-            Fatal(BuildMessagePack(NTraceLevel.Fatal, new Lazy<string>(), e), doIndent);
+            Fatal(BuildMessagePack(NTraceLevel.Fatal, new Lazy<string>(() => string.Empty), e), doIndent);
         }
 
         public void Fatal(string message, Exception e, bool doIndent = false)
@@ -520,7 +520,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
 
         public bool IsVerboseEnabled
         {
-            get { return tLevel >= NTraceLevel.Verbose; }
+            get { return tLevel >= NTraceLevel.Verbose || GetConditionalTraceLevel() >= NTraceLevel.Verbose; }
         }
     }
     #endregion

@@ -160,9 +160,9 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
 
         /// <summary>
         /// maxFileSize is in megabytes (see GetChunkSize). A value of 0 disables size-based
-        /// recreation.
+        /// recreation. An existing file is appended to.
         /// </summary>
-        public NTraceFileWriter(string filename, int maxFileSize) : base(new FileStream(filename, System.IO.FileMode.OpenOrCreate))
+        public NTraceFileWriter(string filename, int maxFileSize) : base(new FileStream(filename, System.IO.FileMode.Append))
         {
             this.fFileName = filename;
             this.fMaxFileSize = maxFileSize;

@@ -53,9 +53,9 @@ namespace ZENMETRA.Common.Utils.Reflection.TypeCache
       outerType = outerType.Replace(" ", "");
       foreach (var inCache in cache)
       {
-        if (inCache.BaseType.Replace(" ", "").StartsWith(outerType) &&
+        if (inCache.BaseType.Replace(" ", "").Equals(outerType) &&
            inCache.MergedInnerTypes.Replace(" ", "").
-          StartsWith(mergedInnerTypes))
+          Equals(mergedInnerTypes))
         {
           return inCache;
         }
@@ -174,6 +174,12 @@ namespace ZENMETRA.Common.Utils.Reflection.TypeCache
     private Type BuildType()
     {
       Type nonGenericType = Type.GetType(BaseType);
+      if (nonGenericType.NotAssigned())
+      {
+        throw new Exception(Translator.
+          Translate(ResourceEnum.CannotFindTypeError, true,
+          BaseType).Value);
+      }
 
       if (IsGeneric())
       {

@@ -58,7 +58,7 @@ namespace ZENMETRA.Platform.Services.Client.Rest
 
 
                 RestServiceClient restClient = new RestServiceClient();
-                var restResult = await restClient.CallRestServiceAsync<string>(new RestRequestParameter(url, requestHttpMethod, null, requestContent, "message", headerParameters2, false, _restSuccessCodes) { IgnoreCertificateErrors = false });
+                var restResult = await restClient.CallRestServiceAsync<string>(new RestRequestParameter(url, requestHttpMethod, null, requestContent, "message", headerParameters2, false, _restCallSuccessCodes) { IgnoreCertificateErrors = false });
 
                 if (!restResult.HasSucceeded)
                 {
