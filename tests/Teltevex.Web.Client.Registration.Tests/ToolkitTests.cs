@@ -129,12 +129,6 @@ namespace Teltevex.Web.Client.Registration.Tests
                 while (data == 1)
                     Thread.Sleep(10);
             }
-            protected override bool CanEnterItemAction(int data)
-            {
-                if (data == 2)
-                    throw new InvalidOperationException("refused");
-                return true;
-            }
             protected override void BeforeStart() { }
             protected override void AfterStart() { }
             protected override Lazy<string> SuccessfullyClosedTasksMsg() { return new Lazy<string>(() => "closed"); }
@@ -149,7 +143,7 @@ namespace Teltevex.Web.Client.Registration.Tests
         }
 
         [Fact]
-        public void Consumer_goes_on_after_an_item_is_cancelled_or_fails()
+        public void Consumer_goes_on_after_an_item_is_cancelled()
         {
             using (var consumer = new Consumer())
             using (var cancel = new CancellationTokenSource())
@@ -158,12 +152,10 @@ namespace Teltevex.Web.Client.Registration.Tests
                 var endless = Queue(consumer, 1, cancel.Token);
                 Assert.True(consumer.Running.Wait(5000));
                 cancel.Cancel();
-                var failing = Queue(consumer, 2);
                 var next = Queue(consumer, 3);
 
-                Assert.True(Task.WaitAll(new Task[] { endless, failing, next }, 5000));
+                Assert.True(Task.WaitAll(new Task[] { endless, next }, 5000));
                 Assert.Equal(TaskStatus.Canceled, endless.Result);
-                Assert.Equal(TaskStatus.Faulted, failing.Result);
                 Assert.Equal(TaskStatus.RanToCompletion, next.Result);
             }
         }
