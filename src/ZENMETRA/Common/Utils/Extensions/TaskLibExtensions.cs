@@ -140,18 +140,10 @@ namespace ZENMETRA.Common.Utils.Extensions
 					// Passing false makes every registered callback run even if one throws; their
 					// exceptions are then thrown together.
 					tokenSource.Cancel(false);
-
-					// The wait takes no token: tokenSource is already cancelled and would end it at once.
-					if (timeoutInSecs.Assigned())
-					{
-						Task.WaitAll(tasks, TimeSpan.FromSeconds(timeoutInSecs.Value).TotalMilliseconds.ToInt());
-					}
-					else
-					{
-						Task.WaitAll(tasks);
-					}
 				}
-				else if (timeoutInSecs.Assigned())
+
+				// The wait takes no token: a cancelled tokenSource would end it at once.
+				if (timeoutInSecs.Assigned())
 				{
 					Task.WaitAll(tasks, TimeSpan.FromSeconds(timeoutInSecs.Value).TotalMilliseconds.ToInt());
 				}
