@@ -57,15 +57,15 @@ namespace Cybele.Thinfinity.Settings.VirtualUI
             }
 
             using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, architecture))
-            using (RegistryKey hkcu = hklm.OpenSubKey(regKey))
+            using (RegistryKey productKey = hklm.OpenSubKey(regKey))
             {
-                if (hkcu != null)
+                if (productKey != null)
                 {
                     if (IntPtr.Size == 8)
                     {
-                        return (string)hkcu.GetValue("TargetDir_x64");
+                        return (string)productKey.GetValue("TargetDir_x64");
                     }
-                    return (string)hkcu.GetValue("TargetDir_x86");
+                    return (string)productKey.GetValue("TargetDir_x86");
                 }
 
                 return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
