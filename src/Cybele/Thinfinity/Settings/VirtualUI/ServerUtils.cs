@@ -36,10 +36,10 @@ namespace Cybele.Thinfinity.Settings.VirtualUI
             return result;
         }
 
-        public static string IconToBase64(Image png)
+        public static string IconToBase64(Image image)
         {
             MemoryStream ms = new MemoryStream();
-            png.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
             string result = Convert.ToBase64String(ms.ToArray());
             ms.Close();
             return result;
