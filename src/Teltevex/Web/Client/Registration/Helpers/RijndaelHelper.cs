@@ -24,12 +24,12 @@ namespace Teltevex.Web.Client.Registration.Helpers
 
             ICryptoTransform encryptor;
 
-            using (RijndaelManaged ervice = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                ervice.Key = key;
-                ervice.IV = vector;
+                rijndael.Key = key;
+                rijndael.IV = vector;
 
-                encryptor = ervice.CreateEncryptor(ervice.Key, ervice.IV);
+                encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream ms = new MemoryStream())
                 using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
@@ -59,12 +59,12 @@ namespace Teltevex.Web.Client.Registration.Helpers
             }
 
             string plaintext = null;
-            using (RijndaelManaged ervice = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                ervice.Key = key;
-                ervice.IV = vector;
+                rijndael.Key = key;
+                rijndael.IV = vector;
 
-                ICryptoTransform decryptor = ervice.CreateDecryptor(ervice.Key, ervice.IV);
+                ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msDecrypt = new MemoryStream(System.Convert.FromBase64String(cipherText)))
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
