@@ -2,8 +2,6 @@ using Cybele.Thinfinity.Settings.VirtualUI;
 using Teltevex.Web.Client.Registration.Entity;
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 
 namespace Teltevex.Web.Client.Registration.Helpers
 {
@@ -109,7 +107,7 @@ namespace Teltevex.Web.Client.Registration.Helpers
         public static string ExtractIconFromFilePath(string executablePath)
         {
             System.Drawing.Icon icon = null;
-            string base64ImagePath = "";
+            string base64Image = "";
             try
             {
                 icon = Icon.ExtractAssociatedIcon(executablePath);
@@ -118,18 +116,16 @@ namespace Teltevex.Web.Client.Registration.Helpers
                 {
                     using (icon)
                     using (Bitmap bitmap = icon.ToBitmap())
-                    using (var ms = new MemoryStream())
                     {
-                        bitmap.Save(ms, ImageFormat.Png);
-                        base64ImagePath = ServerUtils.IconToBase64(bitmap);
+                        base64Image = ServerUtils.IconToBase64(bitmap);
                     }
                 }
             }
             catch (Exception)
             {
-                return base64ImagePath;
+                return base64Image;
             }
-            return base64ImagePath;
+            return base64Image;
         }
 
         public static void CreateProfile(ConfigModel _Model)
@@ -195,7 +191,7 @@ namespace Teltevex.Web.Client.Registration.Helpers
         {
             using (Image image = Image.FromFile(file))
             {
-                return ServerUtils.IconToBase64((Bitmap)image);
+                return ServerUtils.IconToBase64(image);
             }
         }
         public static void HideAppTab(ServerSection section)
