@@ -38,7 +38,7 @@ namespace ZENMETRA.Platform.Services.Client.Rest
             RestCallResult<T> result = new RestCallResult<T>();
             try
             {
-                var headerParameters2 = headerParameters.Assigned() ? headerParameters : _headerParameters;
+                var requestHeaderParameters = headerParameters.Assigned() ? headerParameters : _headerParameters;
 
                 StringContent requestContent = null;
                 if (postContent.Assigned())
@@ -58,7 +58,7 @@ namespace ZENMETRA.Platform.Services.Client.Rest
 
 
                 RestServiceClient restClient = new RestServiceClient();
-                var restResult = await restClient.CallRestServiceAsync<string>(new RestRequestParameter(url, requestHttpMethod, null, requestContent, "message", headerParameters2, false, _restCallSuccessCodes) { IgnoreCertificateErrors = false });
+                var restResult = await restClient.CallRestServiceAsync<string>(new RestRequestParameter(url, requestHttpMethod, null, requestContent, "message", requestHeaderParameters, false, _restCallSuccessCodes) { IgnoreCertificateErrors = false });
 
                 if (!restResult.HasSucceeded)
                 {
@@ -115,10 +115,10 @@ namespace ZENMETRA.Platform.Services.Client.Rest
                     return NSerializer.JSONSimple.Serialize(defaultErrorObject);
                 }
 
-                var defaultErrorObject2 = new JObject();
-                defaultErrorObject2.Add("Message", "Unknown Error");
+                var unknownErrorObject = new JObject();
+                unknownErrorObject.Add("Message", "Unknown Error");
 
-                return NSerializer.JSONSimple.Serialize(defaultErrorObject2);
+                return NSerializer.JSONSimple.Serialize(unknownErrorObject);
 
             }
             catch (Exception)

@@ -22,10 +22,9 @@ namespace ZENMETRA.Platform.Services.Client.Rest.Request
                 HttpRequestMessage httpRequestMessage = null;
                 try
                 {
-                    var httpRequest = new HttpRequestMessage(restRequestParameter.HttpMethod, requestUri);
-                    httpRequest.Content = restRequestParameter.RequestContent;
+                    httpRequestMessage = new HttpRequestMessage(restRequestParameter.HttpMethod, requestUri);
+                    httpRequestMessage.Content = restRequestParameter.RequestContent;
 
-                    httpRequestMessage = httpRequest;
                     if (restRequestParameter.HeaderParameters != null)
                     {
                         foreach (var headerParameter in restRequestParameter.HeaderParameters.Keys)

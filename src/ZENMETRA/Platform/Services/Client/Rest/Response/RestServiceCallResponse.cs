@@ -19,13 +19,13 @@ namespace ZENMETRA.Platform.Services.Client.Rest.Response
 
         #region Constructors
 
-        public RestServiceCallResponse(object resultObject, bool hasSucceeded, Exception error, HttpStatusCode responseStatusCode, HttpResponseHeaders reponseHeader)
+        public RestServiceCallResponse(object resultObject, bool hasSucceeded, Exception error, HttpStatusCode responseStatusCode, HttpResponseHeaders responseHeaders)
         {
             this.ResultObject = resultObject;
             this.Error = error;
             this.HasSucceeded = hasSucceeded;
             this.ResponseHttpStatus = responseStatusCode;
-            this.ResponseHeaders = reponseHeader;
+            this.ResponseHeaders = responseHeaders;
         }
 
         #endregion
