@@ -22,9 +22,9 @@ namespace ZENMETRA.Common.Utils.Extensions
 		/// <param name="target"> Target folder </param>
 		public static void CopyDirectory(string source, string target)
 		{
-			var source1 = new DirectoryInfo(source);
-			var target1 = new DirectoryInfo(target);
-			CopyDirectory(source1, target1);
+			var sourceDirectory = new DirectoryInfo(source);
+			var targetDirectory = new DirectoryInfo(target);
+			CopyDirectory(sourceDirectory, targetDirectory);
 		}
 
 		/// <summary> Copy directory recursivly to a new folder </summary>
@@ -117,16 +117,16 @@ namespace ZENMETRA.Common.Utils.Extensions
 			}
 
 			// Inherited rules are included, identified by SID.
-			var rulecol = securityRules.GetAccessRules(true, true, typeof(SecurityIdentifier));
+			var accessRules = securityRules.GetAccessRules(true, true, typeof(SecurityIdentifier));
 
-			if (rulecol.NotAssigned())
+			if (accessRules.NotAssigned())
 			{
 				return false;
 			}
 
-			var ruletotestagainst = rulecol.OfType<FileSystemAccessRule>().ToList();
+			var fileSystemRules = accessRules.OfType<FileSystemAccessRule>().ToList();
 
-			ruletotestagainst.ForEach(rule =>
+			fileSystemRules.ForEach(rule =>
 			{
 				// A rule counts only if it covers every bit in right.
 				if ((rule.FileSystemRights & right) != right)
