@@ -497,10 +497,10 @@ namespace ZENMETRA.Common.Types.Settings
         {
             foreach (PropertyInfo propInfo in PropInfos)
             {
-                PropertyInfo newSetV = MyType.GetProperty(propInfo.Name, BindingFlags.Instance | BindingFlags.Public);
-                if (newSetV.NotAssigned()) continue;
-                object newV = newSetV.GetValue(newSettings);
-                propInfo.SetValue(this, newV, null);
+                PropertyInfo newSettingsProperty = MyType.GetProperty(propInfo.Name, BindingFlags.Instance | BindingFlags.Public);
+                if (newSettingsProperty.NotAssigned()) continue;
+                object newValue = newSettingsProperty.GetValue(newSettings);
+                propInfo.SetValue(this, newValue, null);
             }
         }
 

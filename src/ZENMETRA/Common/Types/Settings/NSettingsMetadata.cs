@@ -77,11 +77,11 @@ namespace ZENMETRA.Common.Types.Settings
 
         private static NSettingsMetadata LoadMetadata( Type settingType )
         {
-            var r = new NSettingsMetadata( settingType );
-            r.Properties = new Dictionary<string, NSettingPropertyMetadata>();
+            var result = new NSettingsMetadata( settingType );
+            result.Properties = new Dictionary<string, NSettingPropertyMetadata>();
 
             // Now aggregate the actual types that we are going to serialize.
-            foreach( var p in r.SettingType.GetProperties() )
+            foreach( var p in result.SettingType.GetProperties() )
             {
                 // Only load NSettings's specifically.
                 if( p.PropertyType.IsSubclassOf( typeof( NSettingsBase ) ) )
@@ -107,13 +107,13 @@ namespace ZENMETRA.Common.Types.Settings
                     
                     // Dictionary.Add throws ArgumentException if two properties share a serialized
                     // name, including one from a class and one from an interface.
-                    r.Properties.Add( metadata.SerializeName, metadata );
+                    result.Properties.Add( metadata.SerializeName, metadata );
                 }
             }
 
             // Properties declared on every implemented interface are collected too, using the same
             // attribute rules.
-            foreach( var i in r.SettingType.GetInterfaces() )
+            foreach( var i in result.SettingType.GetInterfaces() )
             {
                 foreach( var p in i.GetProperties() )
                 {
@@ -130,11 +130,11 @@ namespace ZENMETRA.Common.Types.Settings
                             PropertyInfo = p
                         };
 
-                        r.Properties.Add(metadata.SerializeName, metadata);
+                        result.Properties.Add(metadata.SerializeName, metadata);
                     }
                 }
             }
-            return r;
+            return result;
         }
     }
 }

@@ -220,14 +220,11 @@ namespace ZENMETRA.Common.Utils.Settings
             else if (Type.GetTypeCode(type) == TypeCode.DateTime)
             {
                 var dtInfo = new System.Globalization.DateTimeFormatInfo();
-                // dtInfo3 and cultureInfo both refer to the same DateTimeFormatInfo instance.
-                var dtInfo3 = dtInfo;
 
-                dtInfo3.ShortDatePattern = "dd.MM.yyyy";
-                dtInfo3.LongDatePattern = "dd.MM.yyyy HH:mm:ss";
-                var cultureInfo = dtInfo;
+                dtInfo.ShortDatePattern = "dd.MM.yyyy";
+                dtInfo.LongDatePattern = "dd.MM.yyyy HH:mm:ss";
 
-                value = Convert.ToDateTime(value, cultureInfo);
+                value = Convert.ToDateTime(value, dtInfo);
             }
             else if (type.IsEnum)
             {
