@@ -75,7 +75,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
         /// </summary>
         public override void Write(string message, string category)
         {
-            WriteLine(new TMsgPack() { Message = new Lazy<string>(() => { return message; }) }); ;
+            WriteLine(new TMsgPack() { Message = new Lazy<string>(() => { return message; }) });
         }
         #endregion
 
@@ -88,7 +88,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
 
         public override void WriteLine(string message, string category)
         {
-            WriteLine(new TMsgPack() { Message = new Lazy<string>(() => { return message; }) }); ;
+            WriteLine(new TMsgPack() { Message = new Lazy<string>(() => { return message; }) });
         }
 
         /// <summary>
@@ -112,10 +112,10 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
             if (o.GetType() != typeof(TMsgPack)) return;
 
             //Not supported Category
-            TMsgPack reciveMsg = (TMsgPack)o;
+            TMsgPack msgPack = (TMsgPack)o;
             // Passes base.WriteLine as method groups. These bind to TextWriterTraceListener's
             // methods, not to the overrides, so output cannot loop back into this class.
-            NTraceUtils.NTraceWriteLine<TMsgPack>(base.WriteLine, base.WriteLine, reciveMsg);
+            NTraceUtils.NTraceWriteLine<TMsgPack>(base.WriteLine, base.WriteLine, msgPack);
         }
         #endregion
     }

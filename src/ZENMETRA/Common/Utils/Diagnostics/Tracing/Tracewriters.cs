@@ -45,7 +45,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
         /// </summary>
         private void Internal_WriteLineMsgPack(string message, object o, int maxKb)
         {
-            Action<Exception> reDoAgain = ex =>
+            Action<Exception> retryShorter = ex =>
             {
                 if (maxKb <= 28)
                     throw ex;
@@ -56,7 +56,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
                 }
             };
 
-            const int perc = 1024;
+            const int charsPerKb = 1024;
 
             try
             {
@@ -66,7 +66,7 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
                 // the message argument is not used.
                 string msgBodyContent = tmsg.Ex.Assigned() ? NTraceUtils.GetExceptionMessageWithStackTrace(tmsg.Ex) : message;
 
-                int maxKbSize = maxKb * perc;
+                int maxKbSize = maxKb * charsPerKb;
 
                 if (msgBodyContent.Length > maxKbSize)
                     msgBodyContent = msgBodyContent.Substring(0, maxKbSize);
@@ -75,11 +75,11 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
             }
             catch (Win32Exception win32Ex)
             {
-                reDoAgain(win32Ex);
+                retryShorter(win32Ex);
             }
             catch (ArgumentException argEx)
             {
-                reDoAgain(argEx);
+                retryShorter(argEx);
             }
         }
 
@@ -238,7 +238,6 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
         /// </summary>
         public static void NTraceWriteLine<TMsgPack>(BaseWriteLineCtg writelineCtgDlg, BaseWriteLine writelineDlg, TMsgPack content) where TMsgPack : NTraceMsgPack
         {
-            TMsgPack curContent = content;
             String category = content.GetCategoryString();
 
             if (category.Assigned())
@@ -246,12 +245,12 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
             else
                 writelineDlg(content.ToString());
 
-            if (curContent.Ex.Assigned())
+            if (content.Ex.Assigned())
             {
                 if (category.Assigned())
-                    writelineCtgDlg(NTraceUtils.GetBaseExceptionMessage(curContent.Ex), category);
+                    writelineCtgDlg(NTraceUtils.GetBaseExceptionMessage(content.Ex), category);
                 else
-                    writelineDlg(NTraceUtils.GetBaseExceptionMessage(curContent.Ex));
+                    writelineDlg(NTraceUtils.GetBaseExceptionMessage(content.Ex));
             }
         }
 
@@ -261,19 +260,17 @@ namespace ZENMETRA.Common.Utils.Diagnostics.Tracing
         /// </summary>
         public static void NTraceWriteLine<TMsgPack>(BaseWriteLineMsgPack writelineDlg, TMsgPack content) where TMsgPack : NTraceMsgPack
         {
-            TMsgPack curContent = content;
             String category = content.GetCategoryString();
 
-            writelineDlg(content.ToString(), curContent);
+            writelineDlg(content.ToString(), content);
 
-            if (curContent.Ex.Assigned())
-                writelineDlg(NTraceUtils.GetBaseExceptionMessage(curContent.Ex), curContent);
+            if (content.Ex.Assigned())
+                writelineDlg(NTraceUtils.GetBaseExceptionMessage(content.Ex), content);
         }
 
         public static string GetBaseExceptionMessage(Exception e)
         {
-            string str = FetchDetailsAndReturnRealMsg(e, null);
-            return str;
+            return FetchDetailsAndReturnRealMsg(e, null);
         }
 
         public static string GetExceptionMessageWithStackTrace(Exception e)
