@@ -8,7 +8,7 @@ namespace ZENMETRA.Common.Utils.Serialization
     string Serialize(object objToSerialize);
     ReturnType Deserialize<ReturnType>(string streamedObj);
     object Deserialize(string streamedObj);
-    object Deserialize(string streamedObj, System.Type p1);
+    object Deserialize(string streamedObj, System.Type instanceType);
     SerializationBinder DefaultBinder { get; set; }
   }
 }

@@ -14,20 +14,20 @@ namespace ZENMETRA.Common.Utils.Serialization
     {
         public static string Serialize<T>(T objToSerialize)
         {
-            using (var stream1 = new MemoryStream())
+            using (var stream = new MemoryStream())
             {
                 try
                 {
                     // The serializer is built for the static type T. A value whose runtime type
                     // derives from T must be a known type of T's contract.
                     var ser = new DataContractSerializer(typeof(T));
-                    ser.WriteObject(stream1, objToSerialize);
+                    ser.WriteObject(stream, objToSerialize);
 
-                    return stream1.StreamToStr();
+                    return stream.StreamToStr();
                 }
                 finally
                 {
-                    stream1.Close();
+                    stream.Close();
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace ZENMETRA.Common.Utils.Serialization
     /// </summary>
     public abstract ReturnType Deserialize<ReturnType>(string streamedObj);
     public abstract object Deserialize(string streamedObj);
-    public abstract object Deserialize(string streamedObj, System.Type p1);
+    public abstract object Deserialize(string streamedObj, System.Type instanceType);
 
     /// <summary>
     /// Dynamic Serializer Config

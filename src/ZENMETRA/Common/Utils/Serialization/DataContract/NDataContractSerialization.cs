@@ -29,9 +29,7 @@ namespace ZENMETRA.Common.Utils.Serialization.DataContract
       {
         ser.WriteObject(stm, objToSerialize);
         stm.Position = 0;
-        string res = stm.StreamToStr();
-
-        return res;
+        return stm.StreamToStr();
       }
     }
 
@@ -59,19 +57,19 @@ namespace ZENMETRA.Common.Utils.Serialization.DataContract
           MaxNameTableCharCount = Int32.MaxValue,
           MaxStringContentLength = Int32.MaxValue,
         };
-        using (var binReader = XmlDictionaryReader.CreateTextReader(memStream,
+        using (var reader = XmlDictionaryReader.CreateTextReader(memStream,
           quotas))
         {
           try
           {
-            DataContractSerializer entSer =
+            DataContractSerializer serializer =
               new DataContractSerializer(typeof(ReturnType));
 
-            return (ReturnType)entSer.ReadObject(binReader, true);
+            return (ReturnType)serializer.ReadObject(reader, true);
           }
           finally
           {
-            binReader.Close();
+            reader.Close();
             memStream.Close();
           }
         }

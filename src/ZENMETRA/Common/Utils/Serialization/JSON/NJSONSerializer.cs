@@ -34,10 +34,10 @@ namespace ZENMETRA.Common.Utils.Serialization.JSON
       protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
       {
         //Private Setter definitionlari alinir
-        var publicProperties = objectType.GetProperties(flags);
-        var nonPublicProperties = objectType.GetFields(flags).Cast<MemberInfo>()
+        var properties = objectType.GetProperties(flags);
+        var fields = objectType.GetFields(flags).Cast<MemberInfo>()
           .Where(f => f.GetCustomAttribute<CompilerGeneratedAttribute>().NotAssigned());
-        return publicProperties.Cast<MemberInfo>().Union(nonPublicProperties).ToList();
+        return properties.Cast<MemberInfo>().Union(fields).ToList();
       }
 
       protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
