@@ -15,35 +15,35 @@ namespace ZENMETRA.Common.Types.Collections
         protected List<T> fList = new List<T>();
 
         public delegate void CollectionModifiedHandler(T item, ModificationType mType);
-        private CollectionModifiedHandler fs = null;
+        private CollectionModifiedHandler fCollectionModified = null;
         public event CollectionModifiedHandler CollectionModified
         {
-            // Lock-free subscribe. If another thread replaced fs between the read and the
+            // Lock-free subscribe. If another thread replaced fCollectionModified between the read and the
             // exchange, CompareExchange returns that newer value and the loop retries against it.
             add
             {
                 CollectionModifiedHandler oldHandler, reg;
-                oldHandler = fs;
+                oldHandler = fCollectionModified;
                 do
                 {
                     reg = oldHandler;
                     // Combine builds a new delegate rather than changing reg, so a retry starts
                     // from an unchanged value.
                     CollectionModifiedHandler newHandler = (CollectionModifiedHandler)System.Delegate.Combine(reg, value);
-                    oldHandler = System.Threading.Interlocked.CompareExchange<CollectionModifiedHandler>(ref fs, newHandler, reg);
+                    oldHandler = System.Threading.Interlocked.CompareExchange<CollectionModifiedHandler>(ref fCollectionModified, newHandler, reg);
                 } while (oldHandler != reg);
             }
             remove
             {
                 CollectionModifiedHandler oldHandler, reg;
-                oldHandler = fs;
+                oldHandler = fCollectionModified;
                 do
                 {
                     reg = oldHandler;
                     // Same retry loop as add. Removing a handler that was never added leaves the
                     // list as it was.
                     CollectionModifiedHandler newHandler = (CollectionModifiedHandler)System.Delegate.Remove(reg, value);
-                    oldHandler = System.Threading.Interlocked.CompareExchange<CollectionModifiedHandler>(ref fs, newHandler, reg);
+                    oldHandler = System.Threading.Interlocked.CompareExchange<CollectionModifiedHandler>(ref fCollectionModified, newHandler, reg);
                 } while (oldHandler != reg);
             }
         }
@@ -63,8 +63,8 @@ namespace ZENMETRA.Common.Types.Collections
         public virtual void Insert(int index, T item)
         {
             fList.Insert(index, item);
-            if (fs.Assigned())
-                fs(item, ModificationType.Inserted);
+            if (fCollectionModified.Assigned())
+                fCollectionModified(item, ModificationType.Inserted);
         }
 
         public virtual void RemoveAt(int index)
@@ -72,8 +72,8 @@ namespace ZENMETRA.Common.Types.Collections
             // Read the item before removing it so the handler receives the removed value.
             T item = fList[index];
             fList.RemoveAt(index);
-            if (fs.Assigned())
-                fs(item, ModificationType.Removed);
+            if (fCollectionModified.Assigned())
+                fCollectionModified(item, ModificationType.Removed);
         }
 
         public virtual T this[int index]
@@ -95,8 +95,8 @@ namespace ZENMETRA.Common.Types.Collections
         public virtual void Add(T item)
         {
             fList.Add(item);
-            if (fs.Assigned())
-                fs(item, ModificationType.Added);
+            if (fCollectionModified.Assigned())
+                fCollectionModified(item, ModificationType.Added);
         }
 
         public virtual void Clear()
@@ -104,8 +104,8 @@ namespace ZENMETRA.Common.Types.Collections
             fList.Clear();
 
             // Clear has no single item, so handlers get default(T) together with the Cleared type.
-            if (fs.Assigned())
-                fs(default(T), ModificationType.Cleared);
+            if (fCollectionModified.Assigned())
+                fCollectionModified(default(T), ModificationType.Cleared);
         }
 
         public virtual bool Contains(T item)
@@ -134,8 +134,8 @@ namespace ZENMETRA.Common.Types.Collections
         {
             if (!fList.Remove(item))
                 return false;
-            if (fs.Assigned())
-                fs(item, ModificationType.Removed);
+            if (fCollectionModified.Assigned())
+                fCollectionModified(item, ModificationType.Removed);
             return true;
         }
 
@@ -166,8 +166,8 @@ namespace ZENMETRA.Common.Types.Collections
             // The cast throws InvalidCastException when value is not a T, before the list or the
             // handlers are touched.
             fList.Add((T)value);
-            if (fs.Assigned())
-                fs((T)value, ModificationType.Added);
+            if (fCollectionModified.Assigned())
+                fCollectionModified((T)value, ModificationType.Added);
 
             // Add appends, so the new index is Count - 1. Adding to a list of 3 items returns 3.
             return (fList.Count - 1);
@@ -186,8 +186,8 @@ namespace ZENMETRA.Common.Types.Collections
         public virtual void Insert(int index, object value)
         {
             fList.Insert(index, (T)value);
-            if (fs.Assigned())
-                fs((T)value, ModificationType.Inserted);
+            if (fCollectionModified.Assigned())
+                fCollectionModified((T)value, ModificationType.Inserted);
         }
 
         [Browsable(false)]

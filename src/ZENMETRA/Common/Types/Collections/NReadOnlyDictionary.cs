@@ -62,16 +62,14 @@ namespace ZENMETRA.Common.Types.Collections
             {
                 // Keys and Values are snapshots copied into read-only wrappers. They do not follow
                 // later changes to the source.
-                var keys = new ReadOnlyCollection<TKey>(new List<TKey>(_dictionary.Keys));
-                return keys;
+                return new ReadOnlyCollection<TKey>(new List<TKey>(_dictionary.Keys));
             }
         }
 
         public ICollection<TValue> Values {
             get
             {
-                var values = new ReadOnlyCollection<TValue>(new List<TValue>(_dictionary.Values));
-                return values;
+                return new ReadOnlyCollection<TValue>(new List<TValue>(_dictionary.Values));
             }
         }
 

@@ -28,7 +28,7 @@ namespace ZENMETRA.Common.Types.Collections
                 // stored, so every thread locks the same instance.
                 if (this._syncRoot == null)
                 {
-                    Interlocked.CompareExchange(ref this._syncRoot,new object(), (object)null);
+                    Interlocked.CompareExchange(ref this._syncRoot,new object(), null);
                 }
                 return this._syncRoot;
             }

@@ -378,7 +378,7 @@ namespace ZENMETRA.Common.Types.Patterns
                     // A snapshot of the workers from this run.
                     Task[] allTasks = this.workerList.ToArray();
 
-                    CancellationTokenSource globalCToken = GlobalCancellation;
+                    CancellationTokenSource globalCancellation = GlobalCancellation;
                     CancellationToken consumerCToken = CancelToken;
 
                     #region SuccessLogic
@@ -403,7 +403,7 @@ namespace ZENMETRA.Common.Types.Patterns
                     #endregion
 
                     allTasks.HandleTaskCancellation(
-                        globalCToken,
+                        globalCancellation,
                         consumerCToken,
                         successLogic,
                         errorLogic);

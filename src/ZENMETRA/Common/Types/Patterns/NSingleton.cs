@@ -34,9 +34,7 @@ namespace ZENMETRA.Common.Types.Patterns
         {
             // The static constructor runs once per closed generic type and the runtime serializes
             // it, so every thread gets the same instance.
-            instanceType _instance = new instanceType();
-
-            fInstance = _instance;
+            fInstance = new instanceType();
         }
 
         #endregion

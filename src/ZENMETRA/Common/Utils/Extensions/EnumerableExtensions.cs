@@ -178,7 +178,7 @@ namespace ZENMETRA.Common.Utils.Extensions
 				// The column type is taken from the first non-null value found in any row; if
 				// every value is null the column is typed as string.
 				var colValue =
-					((IList)varlist).Cast<IDictionary>().Where(list => list[columnName] != null).Select(
+					varlist.Cast<IDictionary>().Where(list => list[columnName] != null).Select(
 						list => list[columnName]).FirstOrDefault();
 				dtReturn.Columns.Add(columnName, colValue.Assigned() ? colValue.GetType() : typeof(string));
 			}
@@ -187,26 +187,26 @@ namespace ZENMETRA.Common.Utils.Extensions
 
 			foreach (var rec in varlist)
 			{
-				var dr = (IDictionary)rec;
+				var values = (IDictionary)rec;
 				var tableRow = dtReturn.NewRow();
 
 				foreach (var columnName in columns)
 				{
 					// Missing values are written back into the caller's dictionary before being
 					// copied: decimal columns get 0, all others DBNull.
-					if (dr[columnName].NotAssigned())
+					if (values[columnName].NotAssigned())
 					{
 						if (dtReturn.Columns[columnName].DataType.IsAssignableFrom(typeof(decimal)))
 						{
-							dr[columnName] = 0;
+							values[columnName] = 0;
 						}
 						else
 						{
-							dr[columnName] = DBNull.Value;
+							values[columnName] = DBNull.Value;
 						}
 					}
 
-					tableRow[columnName] = dr[columnName];
+					tableRow[columnName] = values[columnName];
 				}
 
 				dtReturn.Rows.Add(tableRow);
