@@ -78,24 +78,24 @@ namespace ZENMETRA.Common.Localization
 			return null;
 		}
 
-		public static string Translate(this System.Enum lang, LanguageTypeEnum languageType)
+		public static string Translate(this System.Enum key, LanguageTypeEnum languageType)
 		{
-			if (lang == null) return string.Empty;
+			if (key == null) return string.Empty;
 
-			var result = InnerTranslate(lang.GetType(), lang.ToString(), languageType);
+			var result = InnerTranslate(key.GetType(), key.ToString(), languageType);
 			// Missing keys return "[?]" plus the key rather than empty, so this fallback only
 			// covers an empty result.
 			if (!string.IsNullOrEmpty(result)) return result;
-			return lang.ToString();
+			return key.ToString();
 		}
 
-		public static string Translate(this System.Enum lang)
+		public static string Translate(this System.Enum key)
         {
-			if (lang == null) return string.Empty;
+			if (key == null) return string.Empty;
 
-            var result = InnerTranslate(lang.GetType(), lang.ToString());
+            var result = InnerTranslate(key.GetType(), key.ToString());
             if (!string.IsNullOrEmpty(result)) return result;
-            return lang.ToString();
+            return key.ToString();
         }
 
 	public static string Translate(System.Type resType, string resource)
@@ -188,9 +188,9 @@ namespace ZENMETRA.Common.Localization
                 _moduleResources = new ConcurrentDictionary<int, System.Type>();
             }
 
-			public static void AddModuleResource(int moduleId, System.Type resourceManager)
+			public static void AddModuleResource(int moduleId, System.Type resourceType)
 			{
-				_moduleResources.TryAdd(moduleId, resourceManager);
+				_moduleResources.TryAdd(moduleId, resourceType);
 			}
 
 			public static System.Type GetModuleResource(int moduleId)

@@ -23,7 +23,7 @@ namespace ZENMETRA.Common.Localization.Attributes
         /// <summary>
         /// The ResourceEnum member's name is used as the resource key.
         /// </summary>
-        public NDisplayNameAttribute(Resource.ResourceEnum lang) : this(lang.GetType(), lang.ToString())
+        public NDisplayNameAttribute(Resource.ResourceEnum key) : this(key.GetType(), key.ToString())
         {
         }
 

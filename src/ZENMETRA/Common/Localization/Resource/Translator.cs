@@ -14,12 +14,12 @@ namespace ZENMETRA.Common.Localization.Resource
         ///                     "12345".TranslateLazy()
         ///                 diyerek çeviri map'indeki 12345 numaralı error'un çevrisini class import etmeden alabilirsiniz. 19.10.2017
         /// </summary>
-        /// <param name="lang"></param>
+        /// <param name="key"></param>
         /// <param name="args"></param>
         /// <returns></returns>
-        public static Lazy<string> Translate(this ResourceEnum lang, bool showErrCodeIfExists = true, params object[] args)
+        public static Lazy<string> Translate(this ResourceEnum key, bool showErrCodeIfExists = true, params object[] args)
         {
-            return lang.TranslateLazy(showErrCodeIfExists, args);
+            return key.TranslateLazy(showErrCodeIfExists, args);
         }
     }
 }

@@ -254,10 +254,10 @@ namespace ZENMETRA.Common.Localization.ResourcePool
         ///                     "12345".TranslateLazy()
         ///                 diyerek çeviri map'indeki 12345 numaralı error'un çevrisini class import etmeden alabilirsiniz. 19.10.2017
         /// </summary>
-        /// <param name="lang"></param>
+        /// <param name="key"></param>
         /// <param name="args"></param>
         /// <returns></returns>
-        public static Lazy<string> TranslateLazy(this Enum lang, bool showErrCodeIfExists = true, params object[] args)
+        public static Lazy<string> TranslateLazy(this Enum key, bool showErrCodeIfExists = true, params object[] args)
         {
             // Without arguments, string.Format is skipped, so literal braces in a translation come
             // back unchanged instead of raising FormatException.
@@ -265,11 +265,11 @@ namespace ZENMETRA.Common.Localization.ResourcePool
             {
                 // Nothing is translated until Value is first read, so the language in effect at
                 // that moment is the one used.
-                return new Lazy<string>(() => string.Format(lang.TranslateWithErrCode(showErrCodeIfExists), args));
+                return new Lazy<string>(() => string.Format(key.TranslateWithErrCode(showErrCodeIfExists), args));
             }
             else
             {
-                return new Lazy<string>(() => lang.TranslateWithErrCode(showErrCodeIfExists));
+                return new Lazy<string>(() => key.TranslateWithErrCode(showErrCodeIfExists));
             }
         }
 
@@ -416,8 +416,7 @@ namespace ZENMETRA.Common.Localization.ResourcePool
             var appVersion = _resourceProvider.GetAppVersion();
             var tenantId = _resourceProvider.GetTenantId();
 
-            string appVerTenant;
-            appVerTenant = appType.Assigned() ? appType : "BaseApp";
+            string appVerTenant = appType.Assigned() ? appType : "BaseApp";
             appVerTenant += FormattableString.Invariant($"_{appVersion}");
             appVerTenant += $"_{(tenantId.Assigned() ? tenantId.ToString() : "0")}";
 
