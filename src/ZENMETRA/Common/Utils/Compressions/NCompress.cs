@@ -46,16 +46,16 @@ namespace ZENMETRA.Common.Utils.Compressions
         public byte[] Compress( byte[] dataForCompress )
         {
             // Docs says that we need to reset the position of the stream to prevent memory corruption.
-            using( MemoryStream b = new MemoryStream() { Position = 0 } )
+            using( MemoryStream output = new MemoryStream() { Position = 0 } )
             {
                 // The compression stream must be disposed before ToArray. Disposing writes the
                 // final block, and ToArray still works on a disposed MemoryStream.
-                using( S compStream = this.CreateCompressionStream( b, CompressionMode.Compress ) )
+                using( S compStream = this.CreateCompressionStream( output, CompressionMode.Compress ) )
                 {
                     // A null input throws NullReferenceException here.
                     compStream.Write( dataForCompress, 0, dataForCompress.Length );
                 }
-                return b.ToArray();
+                return output.ToArray();
             }
         }
     }
