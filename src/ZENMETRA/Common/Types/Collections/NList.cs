@@ -18,8 +18,9 @@ namespace ZENMETRA.Common.Types.Collections
         private CollectionModifiedHandler fCollectionModified = null;
         public event CollectionModifiedHandler CollectionModified
         {
-            // Lock-free subscribe. If another thread replaced fCollectionModified between the read and the
-            // exchange, CompareExchange returns that newer value and the loop retries against it.
+            // Lock-free subscribe. If another thread replaced fCollectionModified between the read
+            // and the exchange, CompareExchange returns that newer value and the loop retries
+            // against it.
             add
             {
                 CollectionModifiedHandler oldHandler, reg;
